@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Belrezo.Licensing.Helpers;
+using Belrezo.Licensing.Objects;
+using Quaberia.Licensing.Helpers;
+using Xunit;
+
+namespace Belrezo.Licensing.Tests
+{
+    public class ManagerTests
+    {
+        public ManagerTests()
+        {
+            LicenseHelper.DeleteLicense(Manager.LicenseFile);
+            Manager.MainComponent = null;
+        }
+
+        private static void StoreLicenseWithInvalidComponent()
+        {
+            License license = new License { SerialNumber = "SN-2", LastUpdated = DateTime.Now };
+            Component component = new Component { Name = "Editor", IsValid = false, Message = "Component expired" };
+            component.Settings.Add(new ComponentSetting { Key = "Seats", Value = "3" });
+            license.Components.Add(component);
+            LicenseHelper.WriteLicense(license, Manager.LicenseFile);
+        }
+
+        [Fact]
+        public void CheckComponentWithoutLicenseFileIsRefused()
+        {
+            LicenseResult result = Manager.CheckComponent("Editor");
+            Assert.False(result.IsValid);
+            Assert.Equal(Consts.Activation.Unable, result.Message);
+        }
+
+        [Fact]
+        public void InvalidComponentIsRefusedWithItsMessageAndHasNoMetadata()
+        {
+            StoreLicenseWithInvalidComponent();
+            Manager.MainComponent = "Editor";
+
+            LicenseResult result = Manager.CheckComponent("editor");
+            Assert.False(result.IsValid);
+            Assert.Equal("Component expired", result.Message);
+
+            Assert.Equal(string.Empty, Manager.GetMetadata("Other", "Seats"));
+            Assert.False(Manager.GetMetadataBool("Editor", "Seats"));
+            Assert.Equal(0, Manager.GetMetadataInt("Editor", "Seats"));
+            Assert.Equal(0d, Manager.GetMetadataDouble("Editor", "Seats"));
+            Assert.Equal(DateTime.MinValue, Manager.GetMetadataDateTime("Editor", "Seats"));
+        }
+
+        [Fact]
+        public void RefreshInNonUiModeWithoutSerialIsRefused()
+        {
+            LicenseResult result = Manager.UpdateLicense(false, true, false);
+            Assert.False(result.IsValid);
+            Assert.Equal(Consts.Validation.NoSerial, result.Message);
+        }
+
+        [Fact]
+        public void LogAppendsTheMessageToTheDatedFile()
+        {
+            string path = Path.Combine(Application.CommonAppDataPath, string.Format("{0}_licenselog_{1}.txt", Path.GetFileNameWithoutExtension(Application.ExecutablePath), DateTime.Now.ToString("yyyy-MM-dd")));
+            string message = "logged " + Guid.NewGuid();
+            try { throw new InvalidOperationException(message); }
+            catch (Exception ex) { ExceptionManager.Log(ex); }
+            Assert.Contains("Message: " + message, File.ReadAllText(path));
+        }
+    }
+}
