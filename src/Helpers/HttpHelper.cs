@@ -39,13 +39,13 @@ namespace Belrezo.Licensing.Helpers
             try
             {
 
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(deactivateLicense ? "https://licensing.example/v2/deactivate" : "https://licensing.example/v2/");
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default[deactivateLicense ? "DeactivateUrl" : "ActivateUrl"].ToString());
                 using (MemoryStream xmlData = new MemoryStream())
                 {
                     XmlSerializer xs = new XmlSerializer(typeof(License));
                     xs.Serialize(xmlData, license);
-                    req.UserAgent = "Belrezo/LicenseManager";
-                    req.Timeout = 120 * 1000;
+                    req.UserAgent = Consts.Manager.UserAgent;
+                    req.Timeout = Consts.Manager.Timeout;
                     req.Method = "POST";
                     // ContentLength has to be set before GetRequestStream is called. The
                     // serialized body is already complete at this point.

@@ -3,7 +3,8 @@ using System.Configuration;
 namespace Belrezo.Licensing.Properties
 {
     /// <summary>
-    /// The library's settings: the proxy that the licence dialog saves for the user.
+    /// The library's settings: the licence server's addresses, which a host's .config can set, and
+    /// the proxy that the licence dialog saves for the user.
     /// </summary>
     public sealed class Settings : ApplicationSettingsBase
     {
@@ -15,6 +16,26 @@ namespace Belrezo.Licensing.Properties
         public static Settings Default
         {
             get { return defaultInstance; }
+        }
+
+        /// <summary>
+        /// Gets the address that licences are requested from.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue(Consts.Manager.ActivateUrl)]
+        public string ActivateUrl
+        {
+            get { return (string)this["ActivateUrl"]; }
+        }
+
+        /// <summary>
+        /// Gets the address that licences are deactivated at.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue(Consts.Manager.DeactivateUrl)]
+        public string DeactivateUrl
+        {
+            get { return (string)this["DeactivateUrl"]; }
         }
 
         /// <summary>
