@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Belrezo.Licensing.Helpers;
 using Belrezo.Licensing.Objects;
+using Belrezo.Licensing.UI;
 using Quaberia.Licensing.Helpers;
 using Xunit;
 
@@ -48,6 +50,25 @@ namespace Belrezo.Licensing.Tests
             Assert.Equal(0, Manager.GetMetadataInt("Editor", "Seats"));
             Assert.Equal(0d, Manager.GetMetadataDouble("Editor", "Seats"));
             Assert.Equal(DateTime.MinValue, Manager.GetMetadataDateTime("Editor", "Seats"));
+        }
+
+        [Fact]
+        public void ViewLicenseShowsTheStoredLicense()
+        {
+            StoreLicenseWithInvalidComponent();
+            string serial = null;
+            string[] component = null;
+            Dialogs.Run(() => { Manager.ViewLicense(); return true; }, form =>
+            {
+                if (!(form is LicenseManager))
+                    return false;
+                serial = form.Controls["txtSerial"].Text;
+                component = ((ListView)form.Controls["lvComponents"]).Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(item => item.Text).ToArray();
+                form.Close();
+                return true;
+            });
+            Assert.Equal("SN-2", serial);
+            Assert.Equal(new[] { "Editor", "False", "Component expired" }, component);
         }
 
         [Fact]
