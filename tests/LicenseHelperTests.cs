@@ -10,10 +10,13 @@ namespace Belrezo.Licensing.Tests
     {
         private readonly string file = Path.Combine(Path.GetTempPath(), "belrezo-test-license.bin");
 
-        private License Sample()
+        /// <summary>
+        /// A paid licence whose one component, Editor, is not valid: no check answers valid on it.
+        /// </summary>
+        internal static License Sample(DateTime lastUpdated)
         {
-            License license = new License { SerialNumber = "SN-1", Type = LicenseType.Paid, LastUpdated = new DateTime(2026, 1, 2) };
-            Component component = new Component { Name = "Editor", IsValid = false, Message = "expired" };
+            License license = new License { SerialNumber = "SN-1", Type = LicenseType.Paid, LastUpdated = lastUpdated };
+            Component component = new Component { Name = "Editor", IsValid = false, Message = "Component expired" };
             component.Settings.Add(new ComponentSetting { Key = "Seats", Value = "3" });
             license.Components.Add(component);
             return license;
@@ -24,14 +27,14 @@ namespace Belrezo.Licensing.Tests
         [InlineData(false)]
         public void WrittenLicenseReadsBackWithTheSameFlag(bool encrypt)
         {
-            LicenseHelper.WriteLicense(Sample(), file, encrypt);
+            LicenseHelper.WriteLicense(Sample(new DateTime(2026, 1, 2)), file, encrypt);
 
             Assert.Equal(!encrypt, File.ReadAllText(file).Contains("<SerialNumber>SN-1</SerialNumber>"));
             License license = LicenseHelper.ReadLicense(file, encrypt);
             Assert.Equal("SN-1", license.SerialNumber);
             Assert.Equal(LicenseType.Paid, license.Type);
             Assert.Equal(new DateTime(2026, 1, 2), license.LastUpdated);
-            Assert.Equal("expired", license.Components[0].Message);
+            Assert.Equal("Component expired", license.Components[0].Message);
             Assert.False(license.Components[0].IsValid.Value);
             Assert.Equal("3", license.Components[0].Settings[0].Value);
 
@@ -43,7 +46,7 @@ namespace Belrezo.Licensing.Tests
         [Fact]
         public void DeleteLicenseAnswersWhetherAFileWasDeleted()
         {
-            LicenseHelper.WriteLicense(Sample(), file);
+            LicenseHelper.WriteLicense(Sample(new DateTime(2026, 1, 2)), file);
             Assert.True(LicenseHelper.DeleteLicense(file));
             Assert.False(File.Exists(file));
             Assert.False(LicenseHelper.DeleteLicense(file));

@@ -20,11 +20,7 @@ namespace Belrezo.Licensing.Tests
 
         private static void StoreLicenseWithInvalidComponent()
         {
-            License license = new License { SerialNumber = "SN-2", LastUpdated = DateTime.Now };
-            Component component = new Component { Name = "Editor", IsValid = false, Message = "Component expired" };
-            component.Settings.Add(new ComponentSetting { Key = "Seats", Value = "3" });
-            license.Components.Add(component);
-            LicenseHelper.WriteLicense(license, Manager.LicenseFile);
+            LicenseHelper.WriteLicense(LicenseHelperTests.Sample(DateTime.Now), Manager.LicenseFile);
         }
 
         [Fact]
@@ -67,7 +63,7 @@ namespace Belrezo.Licensing.Tests
                 form.Close();
                 return true;
             });
-            Assert.Equal("SN-2", serial);
+            Assert.Equal("SN-1", serial);
             Assert.Equal(new[] { "Editor", "False", "Component expired" }, component);
         }
 

@@ -35,7 +35,7 @@ namespace Belrezo.Licensing.Tests
 
         private static void Store(DateTime lastUpdated)
         {
-            LicenseHelper.WriteLicense(new License { SerialNumber = "SN-3", LastUpdated = lastUpdated }, Manager.LicenseFile);
+            LicenseHelper.WriteLicense(LicenseHelperTests.Sample(lastUpdated), Manager.LicenseFile);
         }
 
         private static void SetSerial(Form form, string serial)
@@ -89,7 +89,7 @@ namespace Belrezo.Licensing.Tests
             Store(DateTime.Now);
             LicenseResult result = Manager.DeactivateLicense();
             Assert.False(result.IsValid);
-            Assert.Contains("SN-3", result.Message);
+            Assert.Contains("SN-1", result.Message);
             Assert.True(File.Exists(Manager.LicenseFile));
         }
 
