@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace Quaberia.Licensing.Helpers
@@ -15,16 +16,18 @@ namespace Quaberia.Licensing.Helpers
         /// Log a new exception.
         /// </summary>
         /// <param name="ex">The exception to log.</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Log(Exception ex)
         {
-            WriteException(ex);
+            WriteException(ex, Assembly.GetCallingAssembly());
         }
 
         /// <summary>
         /// Write exception message to log file.
         /// </summary>
         /// <param name="ex">The exception.</param>
-        private static void WriteException(Exception ex)
+        /// <param name="caller">The assembly that called Log, whose build version is written.</param>
+        private static void WriteException(Exception ex, Assembly caller)
         {
             #region Write General Information
 
@@ -48,7 +51,7 @@ namespace Quaberia.Licensing.Helpers
                     string buildVersion = "(unknown)";
                     try
                     {
-                        buildVersion = ((AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(Assembly.GetCallingAssembly(), typeof(AssemblyFileVersionAttribute))).Version.ToString();
+                        buildVersion = ((AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(caller, typeof(AssemblyFileVersionAttribute))).Version.ToString();
                     }
                     catch { }
 
@@ -89,7 +92,7 @@ namespace Quaberia.Licensing.Helpers
             sw.WriteLine(string.Format("{0}Stack:", stackIndentString));
             sw.WriteLine(string.Format("{0}Exception type: {1}", stackIndentString, ex.GetType().FullName));
             sw.WriteLine(string.Format("{0}Exception message: {1}", stackIndentString, ex.Message));
-            sw.WriteLine(string.Format("{1}", stackIndentString, ex.StackTrace.Replace("   ", stackIndentString)));
+            sw.WriteLine(string.Format("{1}", stackIndentString, ex.StackTrace?.Replace("   ", stackIndentString)));
             sw.WriteLine(Environment.NewLine);
 
             // check for inner exception and, if found, write out
