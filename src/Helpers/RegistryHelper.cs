@@ -14,10 +14,10 @@ namespace Belrezo.Licensing.Helpers
         internal static void SetRegistryKey(string author, string application, string valueName, object value)
         {
             RegistryKey currentUserKey = Registry.CurrentUser;
-            RegistryKey softwareKey = currentUserKey.OpenSubKey("Software", true);
-            RegistryKey authorKey = softwareKey.CreateSubKey(author);
-            RegistryKey appKey = authorKey.CreateSubKey(application);
-            appKey.SetValue(valueName, value);
+            using (RegistryKey softwareKey = currentUserKey.OpenSubKey("Software", true))
+            using (RegistryKey authorKey = softwareKey.CreateSubKey(author))
+            using (RegistryKey appKey = authorKey.CreateSubKey(application))
+                appKey.SetValue(valueName, value);
         }
 
         internal static object ReadRegistryKey(string author, string application, string valueName)
