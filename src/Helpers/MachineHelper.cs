@@ -116,9 +116,8 @@ namespace Belrezo.Licensing.Helpers
             string value = string.Empty;
             try
             {
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(path, false);
-                value = rk.GetValue(key).ToString();
-                rk.Close();
+                using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(path, false))
+                    value = rk.GetValue(key).ToString();
             }
             catch (Exception e)
             {
