@@ -172,7 +172,7 @@ namespace Belrezo.Licensing.Helpers
             ManagementObject mo = null;
             try
             {
-                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(string.Format("SELECT * FROM Win32_ComputerSystem")))
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystem"))
                 {
                     using (ManagementObjectCollection coll = searcher.Get())
                     {
