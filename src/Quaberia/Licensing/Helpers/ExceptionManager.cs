@@ -51,7 +51,7 @@ namespace Quaberia.Licensing.Helpers
                     string buildVersion = "(unknown)";
                     try
                     {
-                        buildVersion = ((AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(caller, typeof(AssemblyFileVersionAttribute))).Version.ToString();
+                        buildVersion = ((AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(caller, typeof(AssemblyFileVersionAttribute))).Version;
                     }
                     catch { }
 
@@ -92,7 +92,7 @@ namespace Quaberia.Licensing.Helpers
             sw.WriteLine(string.Format("{0}Stack:", stackIndentString));
             sw.WriteLine(string.Format("{0}Exception type: {1}", stackIndentString, ex.GetType().FullName));
             sw.WriteLine(string.Format("{0}Exception message: {1}", stackIndentString, ex.Message));
-            sw.WriteLine(string.Format("{1}", stackIndentString, ex.StackTrace?.Replace("   ", stackIndentString)));
+            sw.WriteLine(ex.StackTrace?.Replace("   ", stackIndentString));
             sw.WriteLine(Environment.NewLine);
 
             // check for inner exception and, if found, write out
